@@ -7,7 +7,7 @@ dotnet build example -nologo -v q
 ports=$(mktemp -d)
 socat pty,raw,echo=0,link="$ports/com" pty,raw,echo=0,link="$ports/panel" &
 socat=$!
-trap 'kill "$socat" 2>/dev/null; rm -rf "$ports"' EXIT
+trap 'kill "$socat" 2>/dev/null || true; rm -rf "$ports"' EXIT
 while [ ! -e "$ports/com" ] || [ ! -e "$ports/panel" ]; do sleep 0.1; done
 mono stubs/panel/bin/Debug/net48/Panel.exe "$ports/panel" example/bin/panel.png &
 panel=$!
