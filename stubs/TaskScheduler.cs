@@ -17,21 +17,10 @@ namespace TaskScheduler
 
     public enum _TASK_LOGON_TYPE { TASK_LOGON_INTERACTIVE_TOKEN = 3 }
 
-    public enum _TASK_TRIGGER_TYPE2
-    {
-        TASK_TRIGGER_EVENT = 0,
-        TASK_TRIGGER_TIME = 1,
-        TASK_TRIGGER_DAILY = 2,
-        TASK_TRIGGER_WEEKLY = 3,
-        TASK_TRIGGER_MONTHLY = 4,
-        TASK_TRIGGER_MONTHLYDOW = 5,
-        TASK_TRIGGER_IDLE = 6,
-        TASK_TRIGGER_REGISTRATION = 7,
-        TASK_TRIGGER_BOOT = 8,
-        TASK_TRIGGER_LOGON = 9,
-        TASK_TRIGGER_SESSION_STATE_CHANGE = 11,
-        TASK_TRIGGER_CUSTOM_TRIGGER_01 = 12
-    }
+    /// <summary>
+    /// Its values are those of Hidpanel.Util.TaskTriggerType.
+    /// </summary>
+    public enum _TASK_TRIGGER_TYPE2 { }
 
     public interface ITaskFolder
     {

@@ -22,7 +22,7 @@ namespace Hidpanel.Tests
                 TaskName = "Hidpanel autostart",
                 Creator = creator,
                 Description = "Starts " + path,
-                TaskTriggerType = _TASK_TRIGGER_TYPE2.TASK_TRIGGER_LOGON,
+                TaskTriggerType = (_TASK_TRIGGER_TYPE2)TaskTriggerType.TASK_TRIGGER_LOGON,
                 Interval = "PT5M",
                 StartBoundary = "2026-12-15T08:00:00",
                 EndBoundary = "2027-12-15T08:00:00",
