@@ -92,11 +92,12 @@ namespace OpenHardwareMonitor.Hardware
                 return total > 0 ? 100f * (total - idle) / total : 0;
             });
             string[] Clocks() => File.ReadLines(PathOf("proc/cpuinfo")).Where(l => l.StartsWith("cpu MHz")).Select(l => l.Split(':')[1].Trim()).ToArray();
-            int cores = Clocks().Length;
-            for (int i = 0; i < cores; i++)
+            string[] clocks = Clocks();
+            cpu.Refresh = () => clocks = Clocks();
+            for (int i = 0; i < clocks.Length; i++)
             {
                 int core = i;
-                cpu.Add("CPU Core #" + (core + 1), SensorType.Clock, () => float.Parse(Clocks()[core], CultureInfo.InvariantCulture));
+                cpu.Add("CPU Core #" + (core + 1), SensorType.Clock, () => float.Parse(clocks[core], CultureInfo.InvariantCulture));
             }
             foreach (string chip in chips.Where(c => ChipName(c) == "coretemp" || ChipName(c) == "k10temp"))
             {
@@ -104,11 +105,19 @@ namespace OpenHardwareMonitor.Hardware
             }
             hardware.Add(cpu);
 
-            float MemInfo(string key) => float.Parse(File.ReadLines(PathOf("proc/meminfo")).First(l => l.StartsWith(key + ":"))
-                .Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[1], CultureInfo.InvariantCulture);
-            hardware.Add(new Hardware(HardwareType.RAM)
-                .Add("Used Memory", SensorType.Data, () => (MemInfo("MemTotal") - MemInfo("MemAvailable")) / 1048576f)
-                .Add("Memory", SensorType.Load, () => 100f * (MemInfo("MemTotal") - MemInfo("MemAvailable")) / MemInfo("MemTotal")));
+            float memTotal = 0, memAvailable = 0;
+            Hardware ram = new Hardware(HardwareType.RAM)
+                .Add("Used Memory", SensorType.Data, () => (memTotal - memAvailable) / 1048576f)
+                .Add("Memory", SensorType.Load, () => 100f * (memTotal - memAvailable) / memTotal);
+            ram.Refresh = () =>
+            {
+                string[] lines = File.ReadAllLines(PathOf("proc/meminfo"));
+                float MemInfo(string key) => float.Parse(lines.First(l => l.StartsWith(key + ":"))
+                    .Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[1], CultureInfo.InvariantCulture);
+                memTotal = MemInfo("MemTotal");
+                memAvailable = MemInfo("MemAvailable");
+            };
+            hardware.Add(ram);
 
             foreach (string chip in chips.Where(c => ChipName(c) == "amdgpu"))
             {
@@ -157,8 +166,14 @@ namespace OpenHardwareMonitor.Hardware
 
         public IHardware[] SubHardware { get; }
 
+        /// <summary>
+        /// Reads what several sensors share, once each Update, before the sensors are read.
+        /// </summary>
+        public Action Refresh { get; set; } = () => { };
+
         public void Update()
         {
+            Refresh();
             foreach (Sensor sensor in _sensors)
             {
                 sensor.Value = sensor.Read();

@@ -133,11 +133,11 @@ namespace TaskScheduler
         {
             lock (_tasks)
             {
-                if (flags == (int)_TASK_CREATION.TASK_CREATE && _tasks.Exists(task => task.Name == Path))
+                // TASK_CREATE, the only creation flag here, refuses a name that is already registered.
+                if (_tasks.Exists(task => task.Name == Path))
                 {
                     throw new InvalidOperationException("The task already exists: " + Path);
                 }
-                _tasks.RemoveAll(task => task.Name == Path);
                 RegisteredTask registered = new RegisteredTask { Name = Path, Definition = pDefinition };
                 _tasks.Add(registered);
                 return registered;
