@@ -122,6 +122,7 @@ namespace Hidpanel.Tests
             }
             Start();
             _com.sendPics.Add(new SendPic { Pic = pic, Left = 2, Top = 3 });
+            _com.sendPics.Add(new SendPic { Pic = pic, Left = 2, Top = 3 });
             _com.SetPic();
 
             byte[] window = { 0x43, 0x41, 0, 2, 0, 9, 0, 3, 0, 6 };
@@ -131,12 +132,25 @@ namespace Hidpanel.Tests
             Reply();
             Assert.Equal(new byte[] { 0x44, 0, 0, 0 }, Read(4));
             Reply();
-            Assert.Equal(new byte[] { 0x50 }.Concat(pixels.Take(63)), Read(64));
-            // Each full packet waits for its reply.
+            byte[] packet = new byte[] { 0x50 }.Concat(pixels.Take(63)).ToArray();
+            Assert.Equal(packet, Read(64));
+            // A packet the panel does not answer within a second is sent again.
+            Assert.Equal(packet, Read(64));
+            Reply();
+            Assert.Equal(new byte[] { 0x50, pixels[63] }, Read(2));
+            // The last packet waits for its reply too, so the next picture's window gets its own.
             Thread.Sleep(300);
             Assert.Equal(0, _panel.BytesToRead);
             Reply();
-            Assert.Equal(new byte[] { 0x50, pixels[63] }, Read(2));
+            Assert.Equal(window, Read(10));
+
+            // Closing the port ends the transfer.
+            _com.Close();
+            for (int i = 0; i < 100 && _com.sendingPic; i++)
+            {
+                Thread.Sleep(50);
+            }
+            Assert.False(_com.sendingPic);
         }
     }
 }

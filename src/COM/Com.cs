@@ -208,13 +208,13 @@ namespace Hidpanel.COM
                     // by 1. For example, Left 0 and Right 240 gives the columns 0 to 239.
                     BlockWrite((ushort)picc.Left, (ushort)(picc.Right - 1), (ushort)picc.Top, (ushort)(picc.Bottom - 1));
                     // If no reply comes within one second, the window command is sent again until
-                    // the panel answers.
-                    while (!Monitor.Wait(locker, 1000))
+                    // the panel answers or the port is closed. Every wait below does the same.
+                    while (!Monitor.Wait(locker, 1000) && isOpen)
                     {
                         BlockWrite((ushort)picc.Left, (ushort)(picc.Right - 1), (ushort)picc.Top, (ushort)(picc.Bottom - 1));
                     }
                     intopicMode();
-                    while (!Monitor.Wait(locker, 1000))
+                    while (!Monitor.Wait(locker, 1000) && isOpen)
                     {
                         intopicMode();
                     }
@@ -226,7 +226,7 @@ namespace Hidpanel.COM
                     int databuffIndex = 1;
                     for (int i = 0; i < pic.Height; i++)
                     {
-                        for (int j = 0; j < pic.Width; j++)
+                        for (int j = 0; j < pic.Width && isOpen; j++)
                         {
                             sf.Color = pic.GetPixel(j, i);
                             // Each pixel is two bytes of a 16-bit colour, high byte first. Because
@@ -236,9 +236,10 @@ namespace Hidpanel.COM
                             if (databuffIndex == 64)
                             {
                                 sendbyte(0, buff, buff.Count());
-                                // Waits with no timeout, so a reply that never arrives blocks this
-                                // thread forever.
-                                Monitor.Wait(locker);
+                                while (!Monitor.Wait(locker, 1000) && isOpen)
+                                {
+                                    sendbyte(0, buff, buff.Count());
+                                }
                                 databuffIndex = 1;
                             }
                             buff[databuffIndex] = (byte)(sf.color16 & 0xff);
@@ -246,7 +247,10 @@ namespace Hidpanel.COM
                             if (databuffIndex == 64)
                             {
                                 sendbyte(0, buff, buff.Count());
-                                Monitor.Wait(locker);
+                                while (!Monitor.Wait(locker, 1000) && isOpen)
+                                {
+                                    sendbyte(0, buff, buff.Count());
+                                }
                                 databuffIndex = 1;
                             }
 
@@ -259,9 +263,16 @@ namespace Hidpanel.COM
                     }
 
 
-                    // Sends the remaining partial packet, including its header. databuffIndex is
-                    // always at least 1 here.
-                    if (databuffIndex > 0) sendbyte(0, buff, databuffIndex);
+                    // Sends the remaining partial packet, including its header, and waits for its
+                    // reply. A header with no pixels after it is not sent.
+                    if (databuffIndex > 1)
+                    {
+                        sendbyte(0, buff, databuffIndex);
+                        while (!Monitor.Wait(locker, 1000) && isOpen)
+                        {
+                            sendbyte(0, buff, databuffIndex);
+                        }
+                    }
 
 
 

@@ -64,10 +64,7 @@ namespace Stubs.Panel
                             byte[] data = Read(Math.Min(63, pixels.Length - sent));
                             data.CopyTo(pixels, sent);
                             sent += data.Length;
-                            if (data.Length == 63)
-                            {
-                                Reply("OK");
-                            }
+                            Reply("OK");
                             if (sent == pixels.Length)
                             {
                                 for (int i = 0; i < pixels.Length / 2; i++)
@@ -78,11 +75,6 @@ namespace Stubs.Panel
                                 Console.WriteLine("picture {0}x{1} at ({2},{3}) written to {4}", right - left + 1, bottom - top + 1, left, top, args[1]);
                                 picture = false;
                             }
-                            continue;
-                        }
-                        if (command[0] == 0x50)
-                        {
-                            // The header of an empty last packet, sent when the pixels filled the one before.
                             continue;
                         }
                         command = new[] { command[0] }.Concat(Read(3)).ToArray();
