@@ -1,6 +1,7 @@
 // Stand-in for OpenHardwareMonitor, which no registry here serves: a small replacement with only
-// the members that Hidpanel calls. It reads this machine's Linux files, /proc and /sys/class/hwmon
-// under the folder that HIDPANEL_ROOT names (default /), and its values change only when Update runs.
+// the members that Hidpanel calls. It reads this machine's Linux files, /proc, /sys/class/hwmon and
+// /sys/firmware/dmi, under the folder that HIDPANEL_ROOT names (default /), and its values change
+// only when Update runs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -99,6 +100,22 @@ namespace OpenHardwareMonitor.Hardware
                 int core = i;
                 cpu.Add("CPU Core #" + (core + 1), SensorType.Clock, () => float.Parse(clocks[core], CultureInfo.InvariantCulture));
             }
+            // The bus clock is the processor's external clock in MHz, a word at offset 0x12 of the first
+            // SMBIOS structure of type 4, as dmidecode shows it. Each structure is followed by its strings
+            // and an empty one.
+            string dmi = PathOf("sys/firmware/dmi/tables/DMI");
+            byte[] table = File.Exists(dmi) ? File.ReadAllBytes(dmi) : new byte[0];
+            for (int at = 0; at + 1 < table.Length && table[at + 1] >= 4;)
+            {
+                if (table[at] == 4 && table[at + 1] >= 0x14)
+                {
+                    float bus = BitConverter.ToUInt16(table, at + 0x12);
+                    cpu.Add("Bus Speed", SensorType.Clock, () => bus);
+                    break;
+                }
+                for (at += table[at + 1]; at + 1 < table.Length && (table[at] != 0 || table[at + 1] != 0); at++) { }
+                at += 2;
+            }
             foreach (string chip in chips.Where(c => ChipName(c) == "coretemp" || ChipName(c) == "k10temp"))
             {
                 cpu.AddFile("CPU Package", SensorType.Temperature, Path.Combine(chip, "temp1_input"), 0.001f);
@@ -189,11 +206,12 @@ namespace OpenHardwareMonitor.Hardware
         }
 
         /// <summary>
-        /// A sensor whose reading is the number in one file times scale; left out when the file is missing.
+        /// A sensor whose reading is the number in one file times scale; left out when the file is missing,
+        /// and with no reading while the file holds no number.
         /// </summary>
         public Hardware AddFile(string name, SensorType type, string file, float scale)
         {
-            return File.Exists(file) ? Add(name, type, () => float.Parse(File.ReadAllText(file).Trim(), CultureInfo.InvariantCulture) * scale) : this;
+            return File.Exists(file) ? Add(name, type, () => float.TryParse(File.ReadAllText(file).Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out float value) ? value * scale : (float?)null) : this;
         }
     }
 

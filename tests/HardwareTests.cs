@@ -72,7 +72,8 @@ namespace Hidpanel.Tests
                 .Write("sys/class/hwmon/hwmon0/temp1_input", "200\n")
                 .Write("sys/class/hwmon/hwmon0/temp2_input", "41000\n")
                 .Write("sys/class/hwmon/hwmon0/temp3_input", "55000\n")
-                .Write("sys/class/hwmon/hwmon0/fan1_input", "1234\n")
+                .Write("sys/class/hwmon/hwmon0/fan1_input", "")
+                .Write("sys/class/hwmon/hwmon0/fan2_input", "1234\n")
                 .Write("sys/class/hwmon/hwmon1/name", "k10temp\n")
                 .Write("sys/class/hwmon/hwmon1/temp1_input", "70000\n")
                 .Write("sys/class/hwmon/hwmon2/name", "amdgpu\n")
@@ -81,7 +82,9 @@ namespace Hidpanel.Tests
                 .Write("sys/class/hwmon/hwmon2/device/gpu_busy_percent", "37\n")
                 .Write("sys/class/hwmon/hwmon2/device/mem_info_vram_used", "2147483648\n")
                 .Write("sys/class/hwmon/hwmon3/name", "nvme\n")
-                .Write("sys/class/hwmon/hwmon3/temp1_input", "38850\n"))
+                .Write("sys/class/hwmon/hwmon3/temp1_input", "38850\n")
+                // A processor structure of 0x1A bytes whose external clock at 0x12 is 100 MHz.
+                .Write("sys/firmware/dmi/tables/DMI", "\u0004\u001a" + new string('\0', 16) + "d" + new string('\0', 9)))
             {
                 Computer computer = new Computer();
                 computer.Open();
@@ -92,8 +95,10 @@ namespace Hidpanel.Tests
                 // The mainboard's first temperature that does not round to 0 is kept over later
                 // ones and over the CPU package.
                 Assert.Equal("41", info["cpu_temperature"]);
+                // The bus clock is not a core clock and is left out of the average.
                 Assert.Equal("3.8", info["cpu_clock"]);
                 Assert.Equal("60", info["cpu_load"]);
+                // A fan with no reading does not stop the rest.
                 Assert.Equal("1234", info["cpu_fan"]);
                 Assert.Equal("7680", info["ram_used"]);
                 Assert.Equal("47", info["ram_load"]);

@@ -77,7 +77,7 @@ namespace Hidpanel.Util
                                 ISensor Sensor = computer.Hardware[i].SubHardware[j].Sensors[k];
                                 // Each fan sensor overwrites cpu_fan, so the last one seen wins,
                                 // including a CPU fan sensor met later.
-                                result["cpu_fan"] = Math.Round((double)Sensor.Value).ToString();
+                                result["cpu_fan"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
                             }
                             if (computer.Hardware[i].SubHardware[j].Sensors[k].SensorType == SensorType.Temperature)
                             {
@@ -86,9 +86,9 @@ namespace Hidpanel.Util
                                 // leaves "0", so a later sensor can still fill it.
                                 if (result["cpu_temperature"].Equals("0"))
                                 {
-                                    // The cast from the nullable Value throws when a sensor has no
-                                    // reading; this applies to every cast below.
-                                    result["cpu_temperature"] = Math.Round((double)Sensor.Value).ToString();
+                                    // A sensor with no reading reads as 0; this applies to every
+                                    // reading below.
+                                    result["cpu_temperature"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
                                 }
                             }
                         }
@@ -106,37 +106,40 @@ namespace Hidpanel.Util
                             {
                                 if (result["cpu_temperature"].Equals("0"))
                                 {
-                                    result["cpu_temperature"] = Math.Round((double)Sensor.Value).ToString();
+                                    result["cpu_temperature"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
                                 }
                             }
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.Clock)
                         {
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
-                            // Clock sensors are summed in MHz across every CPU and averaged after
-                            // the loop.
-                            total_clock += (float)Sensor.Value;
-                            num_clock += 1;
+                            // Core clock sensors with a reading are summed in MHz across every CPU
+                            // and averaged after the loop; the bus clock is left out.
+                            if (Sensor.Name != "Bus Speed" && Sensor.Value.HasValue)
+                            {
+                                total_clock += (float)Sensor.Value;
+                                num_clock += 1;
+                            }
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.Load)
                         {
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
                             if (Sensor.Name == "CPU Total")
                             {
-                                result["cpu_load"] = Math.Round((double)Sensor.Value).ToString();
+                                result["cpu_load"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.Fan)
                         {
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
-                            result["cpu_fan"] = Math.Round((double)Sensor.Value).ToString();
+                            result["cpu_fan"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.Power)
                         {
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
                             if (Sensor.Name == "CPU Package")
                             {
-                                result["cpu_power"] = Math.Round((double)Sensor.Value).ToString();
+                                result["cpu_power"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
                     }
@@ -150,7 +153,7 @@ namespace Hidpanel.Util
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
                             if (Sensor.Name == "GPU Core")
                             {
-                                result["gpu_temperature"] = Math.Round((double)Sensor.Value).ToString();
+                                result["gpu_temperature"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.SmallData)
@@ -158,7 +161,7 @@ namespace Hidpanel.Util
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
                             if (Sensor.Name == "GPU Memory Used")
                             {
-                                result["gpu_memory"] = Math.Round((double)Sensor.Value).ToString();
+                                result["gpu_memory"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.Load)
@@ -166,7 +169,7 @@ namespace Hidpanel.Util
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
                             if (Sensor.Name == "GPU Core")
                             {
-                                result["gpu_load"] = Math.Round((double)Sensor.Value).ToString();
+                                result["gpu_load"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.Control)
@@ -176,7 +179,7 @@ namespace Hidpanel.Util
                             // as cpu_fan's Fan readings.
                             if (Sensor.Name == "GPU Fan")
                             {
-                                result["gpu_fan"] = Math.Round((double)Sensor.Value).ToString();
+                                result["gpu_fan"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
                     }
@@ -192,7 +195,7 @@ namespace Hidpanel.Util
                             {
                                 // The Data sensor reports gigabytes, and ram_used is in megabytes:
                                 // 7.5 becomes 7680.
-                                result["ram_used"] = Math.Round((double)Sensor.Value * 1024).ToString();
+                                result["ram_used"] = Math.Round((double)Sensor.Value.GetValueOrDefault() * 1024).ToString();
                             }
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.Load)
@@ -200,7 +203,7 @@ namespace Hidpanel.Util
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
                             if (Sensor.Name == "Memory")
                             {
-                                result["ram_load"] = Math.Round((double)Sensor.Value).ToString();
+                                result["ram_load"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
 
@@ -217,13 +220,13 @@ namespace Hidpanel.Util
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
                             if (Sensor.Name == "Used Space")
                             {
-                                result["hdd_used"] = Math.Round((double)Sensor.Value).ToString();
+                                result["hdd_used"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.Temperature)
                         {
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
-                            result["hdd_temperature"] = Math.Round((double)Sensor.Value).ToString();
+                            result["hdd_temperature"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
                         }
                     }
                 }
