@@ -45,6 +45,8 @@ namespace Hidpanel.Util
 
             //绘制弧线
             graphics.DrawArc(pen, rect, startAngle, sweepAngle);
+            pen.Dispose();
+            pgb.Dispose();
         }
 
         /// <summary>
@@ -64,8 +66,8 @@ namespace Hidpanel.Util
             float _length = value / 100.00f * length;
             // The background spans the full length and must be drawn first so the foreground
             // covers it.
-            graphics.FillRectangle(new SolidBrush(background), x, y, length, width);
-            graphics.FillRectangle(new SolidBrush(foreground), x, y, _length, width);
+            using (SolidBrush brush = new SolidBrush(background)) graphics.FillRectangle(brush, x, y, length, width);
+            using (SolidBrush brush = new SolidBrush(foreground)) graphics.FillRectangle(brush, x, y, _length, width);
         }
         /// <summary>
         /// 绘制带字间距的字
@@ -81,7 +83,6 @@ namespace Hidpanel.Util
         {
             char[] sub = text.ToCharArray();
             SizeF size;
-            Pen pen = new Pen(Color.White);
             // Only Far is right-aligned, walking from the box's right edge; Near and Center both
             // start at the box's left edge. Only the box's X, Y and, for Far, Width are used.
             if(stringAlignment == StringAlignment.Far)

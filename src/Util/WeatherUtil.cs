@@ -25,12 +25,13 @@ namespace Hidpanel.Util
             // Any failure is swallowed and null is returned, so callers must check for null or
             // empty.
             String result = null;
+            HttpWebResponse webResponse = null;
             try
             {
                 HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(url);
                 webRequest.Method = "Get";
                 webRequest.ContentType = "text/html;charset=UTF-8";
-                HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
+                webResponse = (HttpWebResponse)webRequest.GetResponse();
                 Stream responseStream = webResponse.GetResponseStream();
 
                 String contentEncoding = webResponse.ContentEncoding;
@@ -46,6 +47,7 @@ namespace Hidpanel.Util
                 responseStream.Close();
             }
             catch { }
+            finally { webResponse?.Close(); }
             return result;
         }
 
