@@ -22,31 +22,30 @@ namespace Hidpanel.Util
             {
                 return;
             }
-            Pen pen = new Pen(foreground, width);
-            Pen pgb = new Pen(background, width);
+            Pen foregroundPen = new Pen(foreground, width);
+            Pen backgroundPen = new Pen(background, width);
 
             // GDI+ measures angles clockwise from 3 o'clock, so -90 starts the arc at 12 o'clock.
             int startAngle = -90;
-            // Despite its name, angle holds the diameter. The ellipse box is moved in by width/2
-            // and shrunk by width, because the pen stroke is centred on the path; this keeps the
-            // ring inside the 2*radius square. For example, radius 20 and width 4 give a 36x36 box
-            // at (x+2, y+2), and the outer edge reaches x+40.
-            int angle = 2 * radius;
+            // The ellipse box is moved in by width/2 and shrunk by width, because the pen stroke is
+            // centred on the path; this keeps the ring inside the 2*radius square. For example,
+            // radius 20 and width 4 give a 36x36 box at (x+2, y+2), and the outer edge reaches x+40.
+            int diameter = 2 * radius;
 
             // value is a percentage at 3.6 degrees each: 25 sweeps 90 degrees, 100 draws a full
             // circle.
             float sweepAngle = value * 3.6f;
 
             //设置矩阵
-            RectangleF rect = new RectangleF(x + width / 2f, y + width / 2f, angle - width, angle - width);
+            RectangleF rect = new RectangleF(x + width / 2f, y + width / 2f, diameter - width, diameter - width);
 
             //绘图
-            graphics.DrawEllipse(pgb, rect);
+            graphics.DrawEllipse(backgroundPen, rect);
 
             //绘制弧线
-            graphics.DrawArc(pen, rect, startAngle, sweepAngle);
-            pen.Dispose();
-            pgb.Dispose();
+            graphics.DrawArc(foregroundPen, rect, startAngle, sweepAngle);
+            foregroundPen.Dispose();
+            backgroundPen.Dispose();
         }
 
         /// <summary>
@@ -63,11 +62,11 @@ namespace Hidpanel.Util
         {
             // Filled length is proportional to value out of 100: value 40 on a length of 200 fills
             // 80 pixels.
-            float _length = value / 100.00f * length;
+            float filledLength = value / 100.00f * length;
             // The background spans the full length and must be drawn first so the foreground
             // covers it.
             using (SolidBrush brush = new SolidBrush(background)) graphics.FillRectangle(brush, x, y, length, width);
-            using (SolidBrush brush = new SolidBrush(foreground)) graphics.FillRectangle(brush, x, y, _length, width);
+            using (SolidBrush brush = new SolidBrush(foreground)) graphics.FillRectangle(brush, x, y, filledLength, width);
         }
         /// <summary>
         /// 绘制带字间距的字
