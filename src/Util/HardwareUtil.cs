@@ -77,7 +77,7 @@ namespace Hidpanel.Util
                                 ISensor Sensor = computer.Hardware[i].SubHardware[j].Sensors[k];
                                 // Each fan sensor overwrites cpu_fan, so the last one seen wins,
                                 // including a CPU fan sensor met later.
-                                result["cpu_fan"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
+                                result["cpu_fan"] = Math.Round(Sensor.Value.GetValueOrDefault()).ToString();
                             }
                             if (computer.Hardware[i].SubHardware[j].Sensors[k].SensorType == SensorType.Temperature)
                             {
@@ -88,7 +88,7 @@ namespace Hidpanel.Util
                                 {
                                     // A sensor with no reading reads as 0; this applies to every
                                     // reading below.
-                                    result["cpu_temperature"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
+                                    result["cpu_temperature"] = Math.Round(Sensor.Value.GetValueOrDefault()).ToString();
                                 }
                             }
                         }
@@ -106,7 +106,7 @@ namespace Hidpanel.Util
                             {
                                 if (result["cpu_temperature"].Equals("0"))
                                 {
-                                    result["cpu_temperature"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
+                                    result["cpu_temperature"] = Math.Round(Sensor.Value.GetValueOrDefault()).ToString();
                                 }
                             }
                         }
@@ -126,20 +126,20 @@ namespace Hidpanel.Util
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
                             if (Sensor.Name == "CPU Total")
                             {
-                                result["cpu_load"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
+                                result["cpu_load"] = Math.Round(Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.Fan)
                         {
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
-                            result["cpu_fan"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
+                            result["cpu_fan"] = Math.Round(Sensor.Value.GetValueOrDefault()).ToString();
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.Power)
                         {
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
                             if (Sensor.Name == "CPU Package")
                             {
-                                result["cpu_power"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
+                                result["cpu_power"] = Math.Round(Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
                     }
@@ -153,7 +153,7 @@ namespace Hidpanel.Util
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
                             if (Sensor.Name == "GPU Core")
                             {
-                                result["gpu_temperature"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
+                                result["gpu_temperature"] = Math.Round(Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.SmallData)
@@ -161,7 +161,7 @@ namespace Hidpanel.Util
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
                             if (Sensor.Name == "GPU Memory Used")
                             {
-                                result["gpu_memory"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
+                                result["gpu_memory"] = Math.Round(Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.Load)
@@ -169,7 +169,7 @@ namespace Hidpanel.Util
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
                             if (Sensor.Name == "GPU Core")
                             {
-                                result["gpu_load"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
+                                result["gpu_load"] = Math.Round(Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.Control)
@@ -179,7 +179,7 @@ namespace Hidpanel.Util
                             // as cpu_fan's Fan readings.
                             if (Sensor.Name == "GPU Fan")
                             {
-                                result["gpu_fan"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
+                                result["gpu_fan"] = Math.Round(Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
                     }
@@ -195,7 +195,7 @@ namespace Hidpanel.Util
                             {
                                 // The Data sensor reports gigabytes, and ram_used is in megabytes:
                                 // 7.5 becomes 7680.
-                                result["ram_used"] = Math.Round((double)Sensor.Value.GetValueOrDefault() * 1024).ToString();
+                                result["ram_used"] = Math.Round(Sensor.Value.GetValueOrDefault() * 1024).ToString();
                             }
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.Load)
@@ -203,7 +203,7 @@ namespace Hidpanel.Util
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
                             if (Sensor.Name == "Memory")
                             {
-                                result["ram_load"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
+                                result["ram_load"] = Math.Round(Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
 
@@ -220,13 +220,13 @@ namespace Hidpanel.Util
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
                             if (Sensor.Name == "Used Space")
                             {
-                                result["hdd_used"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
+                                result["hdd_used"] = Math.Round(Sensor.Value.GetValueOrDefault()).ToString();
                             }
                         }
                         else if (computer.Hardware[i].Sensors[j].SensorType == SensorType.Temperature)
                         {
                             ISensor Sensor = computer.Hardware[i].Sensors[j];
-                            result["hdd_temperature"] = Math.Round((double)Sensor.Value.GetValueOrDefault()).ToString();
+                            result["hdd_temperature"] = Math.Round(Sensor.Value.GetValueOrDefault()).ToString();
                         }
                     }
                 }
