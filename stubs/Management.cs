@@ -10,8 +10,6 @@ using System.Text;
 
 namespace System.Management
 {
-    public enum TextFormat { Mof }
-
     public class ManagementObjectSearcher : IDisposable
     {
         private readonly string _query;
@@ -64,11 +62,6 @@ namespace System.Management
     public class ManagementObject
     {
         public PropertyDataCollection Properties { get; } = new PropertyDataCollection();
-
-        public string GetText(TextFormat format)
-        {
-            return "instance of Win32_SerialPort\n{\n" + string.Concat(Properties.Select(p => "\t" + p.Key + " = \"" + p.Value.Value.ToString().Replace("\\", "\\\\") + "\";\n")) + "};\n";
-        }
     }
 
     public class PropertyDataCollection : Dictionary<string, PropertyData> { }

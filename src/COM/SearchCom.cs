@@ -90,12 +90,10 @@ namespace Hidpanel.COM
                         // Ports without a PnP ID, such as some virtual ports, are skipped.
                         if (nvObj.Properties["PNPDeviceID"].Value != null)
                         {
-                            String Mmof = nvObj.GetText(TextFormat.Mof);
                             string PNPDeviceID = nvObj.Properties["PNPDeviceID"].Value.ToString();
                             if (PNPDeviceID.Contains(VID) && PNPDeviceID.Contains(Pid))//VID_1A86&PID_7584在硬件中查看
                             {
-                                string DeviceID = nvObj.Properties["DeviceID"].Value.ToString();//DeviceID就是COM口
-                                return DeviceID;
+                                return nvObj.Properties["DeviceID"].Value.ToString();//DeviceID就是COM口
                             }
 
                         }
