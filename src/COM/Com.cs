@@ -201,17 +201,17 @@ namespace Hidpanel.COM
             // Monitor.Wait releases this lock, which lets the receive handler run and pulse it.
             lock (locker)
             {
-                foreach (SendPic picc in sendPics)
+                foreach (SendPic sendPic in sendPics)
                 {
-                    Bitmap pic = picc.Pic;
+                    Bitmap pic = sendPic.Pic;
                     // The panel takes inclusive end coordinates, so Right and Bottom are reduced
                     // by 1. For example, Left 0 and Right 240 gives the columns 0 to 239.
-                    BlockWrite((ushort)picc.Left, (ushort)(picc.Right - 1), (ushort)picc.Top, (ushort)(picc.Bottom - 1));
+                    BlockWrite((ushort)sendPic.Left, (ushort)(sendPic.Right - 1), (ushort)sendPic.Top, (ushort)(sendPic.Bottom - 1));
                     // If no reply comes within one second, the window command is sent again until
                     // the panel answers or the port is closed. Every wait below does the same.
                     while (!Monitor.Wait(locker, 1000) && isOpen)
                     {
-                        BlockWrite((ushort)picc.Left, (ushort)(picc.Right - 1), (ushort)picc.Top, (ushort)(picc.Bottom - 1));
+                        BlockWrite((ushort)sendPic.Left, (ushort)(sendPic.Right - 1), (ushort)sendPic.Top, (ushort)(sendPic.Bottom - 1));
                     }
                     intopicMode();
                     while (!Monitor.Wait(locker, 1000) && isOpen)
