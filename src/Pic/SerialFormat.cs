@@ -40,8 +40,7 @@ namespace Hidpanel.Pic
                 r = ((color16 & 0xF800) >> 11) << 3;
                 g = ((color16 & 0x7E0) >> 5) << 2;
                 b = (color16 & 0x1F) << 3;
-                Color c = Color.FromArgb(r, g, b);
-                return c;
+                return Color.FromArgb(r, g, b);
             }
             // Packs to RGB565 by keeping the top 5, 6 and 5 bits: (255, 128, 64) gives 0xF800 |
             // 0x400 | 0x8 = 0xFC08. Alpha is stored separately in alpha.

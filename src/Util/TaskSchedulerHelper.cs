@@ -27,8 +27,7 @@ namespace Hidpanel.Util
             ITaskFolder taskFolder = scheduler.GetFolder(@"\");
             // TASK_ENUM_HIDDEN includes hidden tasks, so IsExists also finds a hidden task of the
             // same name.
-            IRegisteredTaskCollection iRegisteredTasks = taskFolder.GetTasks((int)_TASK_ENUM_FLAGS.TASK_ENUM_HIDDEN);
-            return iRegisteredTasks; ;
+            return taskFolder.GetTasks((int)_TASK_ENUM_FLAGS.TASK_ENUM_HIDDEN);
         }
         public static bool IsExists(String taskName)
         {
@@ -86,7 +85,7 @@ namespace Hidpanel.Util
 
                 // An interactive token with no user or password runs the task only while the user
                 // is logged on, in their session.
-                IRegisteredTask task = taskFolder.RegisterTaskDefinition(
+                return taskFolder.RegisterTaskDefinition(
                                         options.TaskName,       //触发器名称
                                         taskDefinition,
                                         (int)_TASK_CREATION.TASK_CREATE,
@@ -94,8 +93,6 @@ namespace Hidpanel.Util
                                         null,
                                         _TASK_LOGON_TYPE.TASK_LOGON_INTERACTIVE_TOKEN,
                                         System.Type.Missing);
-
-                return task;
             }
             catch (Exception e)
             {
